@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// At each end of a placed pipe.
+public class ConnectionPointBody : MonoBehaviour {
+}
