@@ -34,8 +34,7 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 
 	public override void RecordRenderGraph(RenderGraph renderGraph, ContextContainer frameData) {
 		using (var builder = renderGraph.AddRasterRenderPass<PassData>("PipeVision pass", out PassData passData)) {
-			UniversalCameraData cameraData = frameData.Get<UniversalCameraData>();
-			this.cameraData = cameraData;
+			cameraData = frameData.Get<UniversalCameraData>();
 			var descriptor = cameraData.cameraTargetDescriptor;
 			screenWidth = descriptor.width;
 			screenHeight = descriptor.height;
@@ -56,15 +55,13 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 			pipesBatch = new Batch(Shader.Find("Custom/PipeViewShader"));
 			cubesBatch = new WireframeBatch();
 
-			ComplexPolygonMesh complexPrism = new ComplexPolygonMesh();
 			PropPrototype prototype = PropPrototypes.instance[PropPrototypeId.Fabricator];
 			cubesBatch.setMesh(prototype.wireframeComplexMesh, prototype.wireframeTriangleMesh);
 		}
 
 		context.cmd.ClearRenderTarget(RTClearFlags.All, Color.black, 1, 0);
 
-		double time = Time.realtimeSinceStartupAsDouble;
-		lastHitPointsUpdate = time;
+		lastHitPointsUpdate = Time.realtimeSinceStartupAsDouble;
 
 		Vector3 rayStartPoint = camera.transform.position;
 
@@ -97,11 +94,9 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 		pipesBatch.start();
 
 		foreach(var conn in SystemHolder.instance.world.directedConnections) {
-			var end = conn.a;
-			Vector3 start = end.p->getPosition(SystemHolder.instance.world);
-			end = conn.b;
-			Vector3 end2 = end.p->getPosition(SystemHolder.instance.world);
-			pipesBatch.strokeLineWorld(start, end2, 5, Color.gold);
+			Vector3 start = conn.a.p->getPosition(SystemHolder.instance.world);
+			Vector3 end = conn.b.p->getPosition(SystemHolder.instance.world);
+			pipesBatch.strokeLineWorld(start, end, 5, Color.gold);
 		}
 		pipesBatch.end(context);
 
@@ -113,15 +108,15 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 		}
 		for(int i = 0; i < SystemHolder.instance.world.props.slabs.size; i++) {
 			Prop* propPointer = SystemHolder.instance.world.props.slabs.get(i);
-			if(!(*propPointer).slabHeader.allocated || (*propPointer).prototypeId == PropPrototypeId.IntermediatePipeSphere)
+			if(!propPointer->slabHeader.allocated || propPointer->prototypeId == PropPrototypeId.IntermediatePipeSphere)
 				continue;
-			Vector3 position = (Vector3)(*propPointer).position;
+			Vector3 position = propPointer->position;
 
 			bool isUsed = false;
-			for(int j = 0; j < (*propPointer).nodeCount; j++) {
-				Node* node = (*propPointer).getNode(j).p;
+			for(int j = 0; j < propPointer->nodeCount; j++) {
+				Node* node = propPointer->getNode(j).p;
 				for(int k = 0; k < node->connectionPointCount; k++) {
-					var conn = (*node).getConnectionPoint(k);
+					var conn = node->getConnectionPoint(k);
 					if(conn.p->connectedTo != null) {
 						isUsed = true;
 						break;
@@ -136,26 +131,26 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 				continue;
 			}
 
-			Quaternion rotation = Quaternion.Euler((Vector3)(*propPointer).eulerRotation);
-			PropPrototype prototype = PropPrototypes.instance[(*propPointer).prototypeId];
+			Quaternion rotation = Quaternion.Euler(propPointer->eulerRotation);
+			PropPrototype prototype = PropPrototypes.instance[propPointer->prototypeId];
 			WireframeBatch batch = null;
 			if(prototype.wireframeTriangleMesh != null) {
 				Vector3 vectorToCamera = position - camera.transform.position;
 				if (vectorToCamera.sqrMagnitude < 100*100) {
-					wireframeBatches.TryGetValue((*propPointer).prototypeId, out batch);
+					wireframeBatches.TryGetValue(propPointer->prototypeId, out batch);
 					if(batch == null) {
 						batch = new WireframeBatch();
 						batch.setMesh(prototype.wireframeComplexMesh, prototype.wireframeTriangleMesh);
-						wireframeBatches[(*propPointer).prototypeId] = batch;
+						wireframeBatches[propPointer->prototypeId] = batch;
 					}
 				}
 			}
 			if(batch == null) {
-				wireframeBoxBatches.TryGetValue((*propPointer).prototypeId, out batch);
+				wireframeBoxBatches.TryGetValue(propPointer->prototypeId, out batch);
 				if(batch == null) {
 					batch = new WireframeBatch();
 					batch.setMeshFromPropBounds(prototype.bounds);
-					wireframeBoxBatches[(*propPointer).prototypeId] = batch;
+					wireframeBoxBatches[propPointer->prototypeId] = batch;
 				}
 			}
 			batch.add(Matrix4x4.Translate(position) * Matrix4x4.Rotate(rotation));
@@ -268,8 +263,7 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 		}
 
 		public override bool Equals(object obj) {
-			if(obj is Line) {
-				var other = (Line)obj;
+			if(obj is Line other) {
 				return Equals(other);
 			}
 			return false;
