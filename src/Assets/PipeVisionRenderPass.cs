@@ -73,11 +73,11 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 			rayStartPoint = hits[0].point + rayDirNormal*1.5f;
 		}
 
-		int number = 20;
-		for(int i = 0; i < number; i++) {
+		int rayCount = 20;
+		for(int i = 0; i < rayCount; i++) {
 			Vector3 currentRandom = new Vector3((float)(random.NextDouble()*2-1), (float)(random.NextDouble()*2-1), (float)(random.NextDouble()*2-1));
 
-			int innerHitsSize = Physics.RaycastNonAlloc(new Ray(i <= number/6 ? rayStartPoint : camera.transform.position, currentRandom), hits, 100, 64);
+			int innerHitsSize = Physics.RaycastNonAlloc(new Ray(i <= rayCount/6 ? rayStartPoint : camera.transform.position, currentRandom), hits, 100, 64);
 			for(int j = 0; j < innerHitsSize; j++) {
 				hitPoints[random.Next(0, hitPoints.Length)] = hits[j].point;
 			}
@@ -116,8 +116,8 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 			for(int j = 0; j < propPointer->nodeCount; j++) {
 				Node* node = propPointer->getNode(j).p;
 				for(int k = 0; k < node->connectionPointCount; k++) {
-					var conn = node->getConnectionPoint(k);
-					if(conn.p->connectedTo != null) {
+					var connectionPoint = node->getConnectionPoint(k);
+					if(connectionPoint.p->connectedTo != null) {
 						isUsed = true;
 						break;
 					}
