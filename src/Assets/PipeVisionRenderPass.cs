@@ -437,11 +437,11 @@ public class PipeVisionRenderPass : ScriptableRenderPass {
 				},
 				faces = {
 					new List<short> { 0, 2, 3, 1 }, // +X
-					new List<short> { 5, 7, 3, 1 }, // +Y
-					new List<short> { 4, 6, 7, 5 }, // +Z
-					new List<short> { 4, 6, 2, 0 }, // -X
-					new List<short> { 6, 2, 3, 7 }, // -Y
-					new List<short> { 4, 0, 1, 5 }, // -Z
+					new List<short> { 5, 7, 3, 1 }, // +Z
+					new List<short> { 4, 6, 7, 5 }, // -X
+					new List<short> { 4, 6, 2, 0 }, // -Z
+					new List<short> { 6, 2, 3, 7 }, // +Y
+					new List<short> { 4, 0, 1, 5 }, // -Y
 				},
 			};
 			Mesh triangleMesh = new Mesh();
